@@ -128,7 +128,7 @@ public class BattleInput : MonoBehaviour
     {
         // Victory is checked before the step, so a move made after the final state is reached is
         // refused.
-        Battle.CheckVictory();
+        if (!Battle.EditorMode) Battle.CheckVictory();
         if (Battle.FinalGame)
             return false;
 
@@ -188,7 +188,7 @@ public class BattleInput : MonoBehaviour
             ReversePlayer.Step++;
         }
            
-        Battle.RotateBoxes();
+        Battle.RotateBoxes(true);
         
         // The restart hint appears only for a user who has never reset and has gone past the
         // target step count.

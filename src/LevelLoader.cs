@@ -19,7 +19,7 @@ public class LevelLoader : MonoBehaviour {
 		Lockscreen.SetActive(true);
 		Debug.Log("Start loading...");
 
-		string url = "http://levels.example/leveleditorservice/service.php?";
+		string url = HttpRequestMaster.Url;
 		Dictionary<string, object> cbData = new Dictionary<string, object>();
 		cbData.Add("m", "GET_BUILD_LEVELS_DATA");
 		WWW www = new WWW(url, HttpRequestMaster.CreateWWWForm(cbData));

@@ -1,0 +1,10 @@
+/// <summary>
+/// What a rewarded video pays for.
+/// </summary>
+public enum VideoAdsEvent
+{
+	None,
+	Help,
+	Charge,
+	Fish
+}
