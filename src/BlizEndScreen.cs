@@ -122,6 +122,6 @@ public class BlizEndScreen : BaseScreen
 		int h = m / 60;
 		m %= 60; 
 
-		lbl.text = string.Format("{0}: {1}:{2:00}.{3:0}", Localization.Get("lng_bliz_time"), h, m, ms); 
+		lbl.text = string.Format("{0}: {1}:{2:00}.{3:00}", Localization.Get("lng_bliz_time"), h, m, ms); 
 	}
 }

@@ -11,12 +11,13 @@ public static class Localization
 	static string[] mLanguages;
 	static Dictionary<string, string[]> mTable;
 	static int mColumn;
+	static string mLanguage;
 
-	// Setting an unknown language selects the first one.
+	// A language without a column of its own reads the first one.
 	public static string language
 	{
-		get { Load(); return mLanguages.Length > 0 ? mLanguages[mColumn] : null; }
-		set { Load(); mColumn = Math.Max(0, Array.IndexOf(mLanguages, value)); }
+		get { Load(); return mLanguage ?? (mLanguages.Length > 0 ? mLanguages[0] : null); }
+		set { Load(); mLanguage = value; mColumn = Math.Max(0, Array.IndexOf(mLanguages, value)); }
 	}
 
 	// The text of key in the current language (the first language when that cell is empty);

@@ -417,6 +417,8 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<MonoBehaviour> starts = new List<MonoBehaviour>();
 		internal static readonly List<Object> destroys = new List<Object>();
+		// Answers of the platform's services (sign-in) that come a moment after they are asked for.
+		internal static readonly List<KeyValuePair<double, Action>> later = new List<KeyValuePair<double, Action>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
 		// Exceptions thrown by scripts' messages, invokes and coroutines: logged and kept here (as Unity logs and goes on).
@@ -429,6 +431,11 @@ namespace UnityEngine
 			Time.deltaTime = seconds;
 			foreach (Invocation i in invokes.Where(i => i.at <= now + Epsilon).OrderBy(i => i.at).ToArray())
 				if (invokes.Remove(i) && !i.owner.destroyed) Send(i.owner, i.method);
+			foreach (KeyValuePair<double, Action> l in later.Where(l => l.Key <= now + Epsilon).ToArray())
+			{
+				later.Remove(l);
+				try { l.Value(); } catch (Exception e) { Report(e); }
+			}
 			foreach (Coroutine c in coroutines.ToArray())
 			{
 				if (!c.done && (c.owner.destroyed || !c.owner.gameObject.activeInHierarchy)) c.done = true;
@@ -473,6 +480,7 @@ namespace UnityEngine
 			coroutines.Clear();
 			starts.Clear();
 			destroys.Clear();
+			later.Clear();
 			Errors.Clear();
 			Social.SignOut();
 			PlayerPrefs.Forget();

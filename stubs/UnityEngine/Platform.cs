@@ -144,7 +144,11 @@ namespace UnityEngine
 			public string userName { get { return Environment.GetEnvironmentVariable("PLAYER_NAME") ?? "Player"; } }
 			public bool authenticated { get { return signedIn; } }
 			public IUserProfile[] friends { get { return new IUserProfile[0]; } }
-			public void Authenticate(Action<bool> callback) { signedIn = true; if (callback != null) callback(true); }
+			// Signing in takes a moment (half a second of simulated time), as on a device.
+			public void Authenticate(Action<bool> callback)
+			{
+				PlayerLoop.later.Add(new KeyValuePair<double, Action>(PlayerLoop.now + 0.5, () => { signedIn = true; if (callback != null) callback(true); }));
+			}
 			public void LoadFriends(Action<bool> callback) { if (callback != null) callback(true); }
 		}
 
