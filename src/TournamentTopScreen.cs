@@ -76,11 +76,7 @@ public class TournamentTopScreen : BaseScreen
 		Battle.ResetGameParams();
 		LevelData.Selected = null;
 
-		Tournament.ChalangeIndex = 0;
-		Tournament.ChalangeScore = 0;
-		Tournament.ChalangeTime = 0f;
-		Tournament.ChalangeRestarts = 0;
-		Tournament.ChalangeBackMoves = 0;
+		Tournament.ResetChalange();
 
 		Battle.TargetWidth = FirstWidth;
 		Battle.TargetHeight = FirstHeight;

@@ -76,7 +76,6 @@ namespace GameData
 		{
 			Access = true;
 			PlayerPrefs.Save();
-			ResetChalange();
 			Attempt = 0;
 		}
 
