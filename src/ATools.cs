@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -12,14 +11,9 @@ public static class ATools
 	/// </summary>
 	public static void RemoveAllChildren(Transform t)
 	{
-		List<GameObject> children = new List<GameObject>();
-		for (int i = 0; i < t.childCount; i++)
+		for (int i = t.childCount - 1; i >= 0; i--)
 		{
-			children.Add(t.GetChild(i).gameObject);
-		}
-		for (int i = 0; i < children.Count; i++)
-		{
-			Object.DestroyImmediate(children[i]);
+			Object.DestroyImmediate(t.GetChild(i).gameObject);
 		}
 	}
 

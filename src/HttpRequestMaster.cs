@@ -11,16 +11,16 @@ using UnityEngine;
 public class HttpRequestMaster : MonoBehaviour
 {
 	public static string Url = "http://levels.example/leveleditorservice/service.php?";
-	public static HttpRequestMaster Instance;
+	private static HttpRequestMaster _instance;
 
 	public void Awake()
 	{
-		Instance = this;
+		_instance = this;
 	}
 
 	public static void Request(string name, Dictionary<string, object> data, Action<Hashtable> callback)
 	{
-		Instance.StartCoroutine(Instance.Send(name, data, callback));
+		_instance.StartCoroutine(_instance.Send(name, data, callback));
 	}
 
 	IEnumerator Send(string name, Dictionary<string, object> data, Action<Hashtable> callback)

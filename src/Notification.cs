@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class Notification : MonoBehaviour
 {
-	public const float Duration = 2f;
+	private const float Duration = 2f;
 
 	private static Notification _instance;
 

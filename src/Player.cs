@@ -22,7 +22,11 @@ public class Player : MonoBehaviour
     public List<Box> Steps = new List<Box>();
 
     public Box StartLevelBox { get; private set; }
-    public bool IsMove { get; private set; }
+    // True while the chip still has legs to slide.
+    public bool IsMove
+    {
+        get { return _legs.Count > 0; }
+    }
 
     class Entry
     {
@@ -138,7 +142,6 @@ public class Player : MonoBehaviour
     {
         _moves.Clear();
         _legs.Clear();
-        IsMove = false;
         CurrentBox = box;
         if (box != null)
             transform.localPosition = box.transform.localPosition;
@@ -231,7 +234,6 @@ public class Player : MonoBehaviour
             _legTime = 0;
         }
         _legs.Add(new Leg { To = box.transform.localPosition, Jump = jump });
-        IsMove = true;
     }
 
     void Finish()
@@ -239,11 +241,10 @@ public class Player : MonoBehaviour
         if (_legs.Count > 0)
             transform.localPosition = _legs[_legs.Count - 1].To;
         _legs.Clear();
-        IsMove = false;
     }
 
     /// <summary>
-    /// Slides the chip leg by leg, MoveTime each; a warp leg is a jump. IsMove clears on arrival.
+    /// Slides the chip leg by leg, MoveTime each; a warp leg is a jump.
     /// </summary>
     void Update()
     {
@@ -258,7 +259,6 @@ public class Player : MonoBehaviour
             _legs.RemoveAt(0);
             _legFrom = leg.To;
             _legTime = 0;
-            IsMove = _legs.Count > 0;
         }
         else
         {

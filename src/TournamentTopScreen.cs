@@ -13,16 +13,15 @@ public class TournamentTopScreen : BaseScreen
 	public UIGrid FriendsGrid;
 
 	// The first round's board; Battle sets rounds two and three itself.
-	public int FirstWidth = 3;
-	public int FirstHeight = 3;
-	public float FirstComplexity = 1f;
+	private const int FirstWidth = 3;
+	private const int FirstHeight = 3;
+	private const float FirstComplexity = 1f;
 
 	private int _track;
 
 	public override void Show()
 	{
 		base.Show();
-		_track = Tournament.UpdateTrack;
 		Fill();
 
 		// A counter of 0 means no top has been received yet.
@@ -36,13 +35,13 @@ public class TournamentTopScreen : BaseScreen
 	{
 		if (_track != Tournament.UpdateTrack)
 		{
-			_track = Tournament.UpdateTrack;
 			Fill();
 		}
 	}
 
 	void Fill()
 	{
+		_track = Tournament.UpdateTrack;
 		FillList(WorldPull, WorldGrid, Tournament.World);
 		FillList(FriendsPull, FriendsGrid, Tournament.Friends);
 	}

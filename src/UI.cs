@@ -8,9 +8,9 @@ using UnityEngine;
 /// </summary>
 public class UI : MonoBehaviour
 {
-	public const string FirstScreen = "MainScreen";
+	private const string FirstScreen = "MainScreen";
 
-	public static UI Instance;
+	private static UI _instance;
 	public static BaseScreen CurrentScreen;
 
 	private static List<BaseWindow> _windows = new List<BaseWindow>();
@@ -23,7 +23,7 @@ public class UI : MonoBehaviour
 
 	public void Awake()
 	{
-		Instance = this;
+		_instance = this;
 		CurrentScreen = null;
 		_windows.Clear();
 	}
@@ -125,7 +125,7 @@ public class UI : MonoBehaviour
 
 	private static BaseScreen Find(string name)
 	{
-		List<BaseScreen> screens = Instance._screens;
+		List<BaseScreen> screens = _instance._screens;
 		for (int i = 0; i < screens.Count; i++)
 		{
 			if (screens[i].name == name)

@@ -30,7 +30,7 @@ public class VictoryScreen : BaseScreen
 		GameData.Level next = level == null ? null : level.Next;
 		if (next == null || next.StageIndex != level.StageIndex)
 		{
-			UI.ShowScreen("StageScreen");
+			ToStages();
 			return;
 		}
 

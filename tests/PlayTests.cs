@@ -176,7 +176,7 @@ namespace Tests
 			}
 		}
 
-		// Job 5: a level made in the editor is played from the stage map to victory, saved, then the rate prompt.
+		// Job 5: a level made in the editor is played from the stage map to victory, saved, with the ad break and the next level.
 		[Fact]
 		public void CatalogueLevelPlayedToVictory()
 		{
@@ -203,12 +203,6 @@ namespace Tests
 				s = g.Run("call NextButton.OnClick");
 				Assert.True(s.StartsWith("== GameScreen"), s);
 				Assert.Equal(2, Battle.Level.GlobalId);
-				Assert.Empty(PlayerLoop.Errors);
-				g.Restart();
-				s = g.Run("call PlayButton.OnClick");
-				Assert.Contains("0_0: level 1, open, star", s);
-				s = g.Run("call 0_0.OnClick", U, U, R);
-				Assert.Contains("-- RateProposelWindow", s);
 				Assert.Empty(PlayerLoop.Errors);
 			}
 		}

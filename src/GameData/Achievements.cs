@@ -32,11 +32,6 @@ namespace GameData
 			get { return Progress >= Target; }
 		}
 
-		public double Percent
-		{
-			get { return 100.0 * Progress / Target; }
-		}
-
 		/// <summary>
 		/// Progress is capped at Target; a reached achievement no longer changes.
 		/// </summary>
@@ -58,7 +53,7 @@ namespace GameData
 
 		public void Report()
 		{
-			Social.ReportProgress(Id, Percent, success =>
+			Social.ReportProgress(Id, 100.0 * Progress / Target, success =>
 			{
 				if(!success)
 				{

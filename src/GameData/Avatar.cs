@@ -4,16 +4,12 @@ using UnityEngine;
 namespace GameData
 {
 	/// <summary>
-	/// One avatar of the catalogue; Id is its index in Avatars.items. Textures load on first use.
+	/// One avatar of the catalogue; Id is its index in Avatars.items.
 	/// </summary>
 	public class Avatar
 	{
 		public int Id;
 		public string Name;
-
-		private Texture2D _texture;
-		private Texture2D _chip;
-		private Texture2D _defaultChip;
 
 		public Avatar(int id, string name)
 		{
@@ -21,34 +17,29 @@ namespace GameData
 			Name = name;
 		}
 
-		public int NeedWins
-		{
-			get { return Avatars.NeedWins(Id); }
-		}
-
 		public bool Access
 		{
-			get { return Engine.User.Wins >= NeedWins; }
+			get { return Engine.User.Wins >= Avatars.NeedWins(Id); }
 		}
 
 		public string Conditions
 		{
-			get { return Localization.Get("lng_user_need_wins") + " " + NeedWins; }
+			get { return Localization.Get("lng_user_need_wins") + " " + Avatars.NeedWins(Id); }
 		}
 
 		public Texture2D Texture
 		{
-			get { return _texture ?? (_texture = Engine.GetIco(Id)); }
+			get { return Engine.GetIco(Id); }
 		}
 
 		public Texture ChipTexture
 		{
-			get { return _chip ?? (_chip = ResolutionSwitchController.LoadTexture("chip/chip_" + (Id + 1))); }
+			get { return ResolutionSwitchController.LoadTexture("chip/chip_" + (Id + 1)); }
 		}
 
 		public Texture DefaultChipTexture
 		{
-			get { return _defaultChip ?? (_defaultChip = ResolutionSwitchController.LoadTexture("chip/chip_default")); }
+			get { return ResolutionSwitchController.LoadTexture("chip/chip_default"); }
 		}
 	}
 }

@@ -7,8 +7,8 @@ namespace GameData
 		/// <summary>
 		/// The first FreeAvatars are open at once; each later one needs WinsStep more blitz wins.
 		/// </summary>
-		public const int FreeAvatars = 3;
-		public const int WinsStep = 10;
+		private const int FreeAvatars = 3;
+		private const int WinsStep = 10;
 
 		public static Avatar[] items = Create("Kitty", "Foxy", "Owlet", "Bruin", "Hopper", "Panda", "Stripes", "Drake");
 

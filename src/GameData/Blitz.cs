@@ -13,8 +13,8 @@ namespace GameData
 		/// A new player is in league MaxLeague (the easiest band) and goes one league up (a lower
 		/// id) every WinsPerLeague wins, down to league 1.
 		/// </summary>
-		public const int MaxLeague = 20;
-		public const int WinsPerLeague = 10;
+		private const int MaxLeague = 20;
+		private const int WinsPerLeague = 10;
 
 		public static BlitzUser[] World = new BlitzUser[0];
 		public static BlitzUser[] Daily = new BlitzUser[0];

@@ -10,8 +10,8 @@ namespace GameData
 	/// </summary>
 	public static class DailyBonus
 	{
-		public const int MaxDay = 10;
-		public const int FishPerDay = 10;
+		private const int MaxDay = 10;
+		private const int FishPerDay = 10;
 
 		/// <summary>
 		/// The clock of every daily rule (bonus, tournament, daily wins); tests may replace it.

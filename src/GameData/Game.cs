@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace GameData
@@ -19,14 +20,11 @@ namespace GameData
 			get
 			{
 				int stars = 0;
-				for(int i = 0; i < Stages.Length; i++)
+				foreach(Level level in AllLevels())
 				{
-					for(int j = 0; j < Stages[i].Levels.Length; j++)
+					if(level.Star)
 					{
-						if(Stages[i].Levels[j].Star)
-						{
-							stars++;
-						}
+						stars++;
 					}
 				}
 				return stars;
@@ -39,15 +37,11 @@ namespace GameData
 		public static Hashtable GetPrefs()
 		{
 			Hashtable data = new Hashtable();
-			for(int i = 0; i < Stages.Length; i++)
+			foreach(Level level in AllLevels())
 			{
-				for(int j = 0; j < Stages[i].Levels.Length; j++)
+				if(level.Steps > 0)
 				{
-					Level level = Stages[i].Levels[j];
-					if(level.Steps > 0)
-					{
-						data[level.GlobalId.ToString()] = level.GetPrefs();
-					}
+					data[level.GlobalId.ToString()] = level.GetPrefs();
 				}
 			}
 			return data;
@@ -56,13 +50,9 @@ namespace GameData
 		public static void LoadPrefs()
 		{
 			Hashtable data = ReadSaved();
-			for(int i = 0; i < Stages.Length; i++)
+			foreach(Level level in AllLevels())
 			{
-				for(int j = 0; j < Stages[i].Levels.Length; j++)
-				{
-					Level level = Stages[i].Levels[j];
-					level.SetPrefs(data[level.GlobalId.ToString()] as Hashtable);
-				}
+				level.SetPrefs(data[level.GlobalId.ToString()] as Hashtable);
 			}
 		}
 
@@ -78,6 +68,17 @@ namespace GameData
 			}
 			PlayerPrefs.SetString(PrefsKey, data.toJson());
 			PlayerPrefs.Save();
+		}
+
+		private static IEnumerable<Level> AllLevels()
+		{
+			for(int i = 0; i < Stages.Length; i++)
+			{
+				for(int j = 0; j < Stages[i].Levels.Length; j++)
+				{
+					yield return Stages[i].Levels[j];
+				}
+			}
 		}
 
 		private static Hashtable ReadSaved()

@@ -8,9 +8,9 @@ namespace GameData
 	/// </summary>
 	public class MarkovNameGenerator
 	{
-		public const int Order = 2;
-		public const int MinLength = 4;
-		public const int MaxLength = 9;
+		private const int Order = 2;
+		private const int MinLength = 4;
+		private const int MaxLength = 9;
 		private const char End = '$';
 
 		private static readonly string[] DefaultSamples =
@@ -23,7 +23,7 @@ namespace GameData
 		private readonly Dictionary<string, List<char>> _next = new Dictionary<string, List<char>>();
 		private readonly HashSet<string> _samples = new HashSet<string>();
 
-		public MarkovNameGenerator(IEnumerable<string> samples)
+		private MarkovNameGenerator(IEnumerable<string> samples)
 		{
 			foreach(string sample in samples)
 			{

@@ -12,7 +12,7 @@ namespace GameData
 		/// <summary>
 		/// The winner's prize shown on the end screen: PrizeFactor times the entry fee.
 		/// </summary>
-		public const int PrizeFactor = 10;
+		private const int PrizeFactor = 10;
 
 		public static int Attempt;
 		public static int Score;

@@ -5,11 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class UIWidgetContainer : MonoBehaviour
-{
-}
-
-public class UIToggle : UIWidgetContainer
+public class UIToggle : MonoBehaviour
 {
 	static List<UIToggle> mAll = new List<UIToggle>();
 
@@ -60,11 +56,7 @@ public class UIToggle : UIWidgetContainer
 	}
 }
 
-public class UIButtonColor : UIWidgetContainer
-{
-}
-
-public class UIButton : UIButtonColor
+public class UIButton : MonoBehaviour
 {
 	// The button whose onClick is running.
 	public static UIButton current;
@@ -94,7 +86,7 @@ public class UIButton : UIButtonColor
 	}
 }
 
-public class UIGrid : UIWidgetContainer
+public class UIGrid : MonoBehaviour
 {
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
@@ -149,8 +141,6 @@ public class SpringPanel : MonoBehaviour
 
 public class UIPlaySound : MonoBehaviour
 {
-	public float volume = 1f;
-
 	public void Play()
 	{
 		Debug.Log("UIPlaySound: click sound on " + gameObject.name);
@@ -170,13 +160,9 @@ public class UICamera : MonoBehaviour
 
 public static class NGUITools
 {
-	// A copy of prefab placed under parent with the prefab's own local position, rotation and scale.
+	// A copy of prefab placed under parent (the copy keeps the prefab's local position, rotation and scale).
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
-		GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab, parent.transform);
-		go.transform.localPosition = prefab.transform.localPosition;
-		go.transform.localEulerAngles = prefab.transform.localEulerAngles;
-		go.transform.localScale = prefab.transform.localScale;
-		return go;
+		return (GameObject)UnityEngine.Object.Instantiate(prefab, parent.transform);
 	}
 }

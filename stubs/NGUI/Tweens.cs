@@ -7,9 +7,9 @@ using AnimationOrTween;
 
 namespace AnimationOrTween
 {
-	public enum Direction { Reverse = -1, Toggle = 0, Forward = 1 }
-	public enum EnableCondition { DoNothing = 0, EnableThenPlay, IgnoreDisabledState }
-	public enum DisableCondition { DisableAfterReverse = -1, DoNotDisable = 0, DisableAfterForward = 1 }
+	public enum Direction { Reverse = -1, Forward = 1 }
+	public enum EnableCondition { DoNothing, EnableThenPlay }
+	public enum DisableCondition { DoNotDisable, DisableAfterForward }
 }
 
 public class EventDelegate
@@ -25,18 +25,9 @@ public class EventDelegate
 		mCallback = call;
 	}
 
-	public bool Execute()
+	public void Execute()
 	{
-		if (mCallback == null) return false;
-		mCallback();
-		return true;
-	}
-
-	public static EventDelegate Add(List<EventDelegate> list, Callback call)
-	{
-		EventDelegate del = new EventDelegate(call);
-		list.Add(del);
-		return del;
+		if (mCallback != null) mCallback();
 	}
 
 	// Runs every delegate of the list in order and drops the oneShot ones.
@@ -58,9 +49,6 @@ public class EventDelegate
 // Moves a value from its start to its end over duration seconds, then turns itself off and runs onFinished.
 public abstract class UITweener : MonoBehaviour
 {
-	// The tween whose onFinished is running.
-	public static UITweener current;
-
 	public float duration = 1f;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
@@ -84,10 +72,7 @@ public abstract class UITweener : MonoBehaviour
 		if (f < 1f) return;
 		// Off before the callbacks, so a callback may start this tween again.
 		enabled = false;
-		UITweener prev = current;
-		current = this;
 		EventDelegate.Execute(onFinished);
-		current = prev;
 	}
 
 	protected abstract void OnUpdate(float factor);
@@ -151,7 +136,7 @@ public class ActiveAnimation : MonoBehaviour
 		ActiveAnimation aa = go.GetComponent<ActiveAnimation>();
 		if (aa == null) aa = go.AddComponent<ActiveAnimation>();
 		aa.mAnim = anim;
-		aa.mDisableAtEnd = (int)disableCondition != 0 && (int)disableCondition == (int)playDirection;
+		aa.mDisableAtEnd = disableCondition == DisableCondition.DisableAfterForward && playDirection == Direction.Forward;
 		aa.enabled = true;
 		anim.Play(clipName);
 		return aa;

@@ -1,28 +1,14 @@
-// Stand-in for the UI kit's drawable parts (rect, widget, label, sprites, texture, panel, alpha holder).
+// Stand-in for the UI kit's drawable parts (widget, label, sprites, texture, panel, alpha holder).
 // Nothing is drawn: each part only keeps the state the game sets.
 using UnityEngine;
 
-public abstract class UIRect : MonoBehaviour
+public class UIWidget : MonoBehaviour
 {
-	public abstract float alpha { get; set; }
-}
-
-public class UIWidget : UIRect
-{
-	Color mColor = new Color(1f, 1f, 1f, 1f);
 	public int width = 100;
-	public int height = 100;
-
-	public Color color { get { return mColor; } set { mColor = value; } }
-
-	public override float alpha
-	{
-		get { return mColor.a; }
-		set { Color c = mColor; c.a = value; mColor = c; }
-	}
+	public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 
 	// Snaps the widget to whole units.
-	public virtual void MakePixelPerfect()
+	public void MakePixelPerfect()
 	{
 		Vector3 p = transform.localPosition;
 		transform.localPosition = new Vector3((float)System.Math.Round(p.x), (float)System.Math.Round(p.y), p.z);
@@ -36,13 +22,7 @@ public class UILabel : UIWidget
 
 public class UIBasicSprite : UIWidget
 {
-	float mFill = 1f;
-
-	public float fillAmount
-	{
-		get { return mFill; }
-		set { mFill = System.Math.Max(0f, System.Math.Min(1f, value)); }
-	}
+	public float fillAmount = 1f;
 }
 
 public class UISprite : UIBasicSprite
@@ -55,15 +35,12 @@ public class UITexture : UIBasicSprite
 	public Texture mainTexture;
 }
 
-public class UIPanel : UIRect
+public class UIPanel : MonoBehaviour
 {
-	// Size of the screen the panels fill; the host may change it.
+	// Size of the screen the panels fill.
 	public static Vector2 windowSize = new Vector2(1080f, 1920f);
 
-	float mAlpha = 1f;
 	public Vector2 clipOffset;
-
-	public override float alpha { get { return mAlpha; } set { mAlpha = value; } }
 
 	public Vector2 GetWindowSize()
 	{

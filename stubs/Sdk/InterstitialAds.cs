@@ -39,11 +39,5 @@ namespace GoogleMobileAds.Api
 		{
 			Debug.Log("InterstitialAd: shown " + mUnit);
 		}
-
-		public void Destroy()
-		{
-			mLoaded = false;
-			Debug.Log("InterstitialAd: destroyed " + mUnit);
-		}
 	}
 }

@@ -28,11 +28,6 @@ namespace UnityEngine.Advertisements
 			return mInitialized;
 		}
 
-		public static void Show(string placementId)
-		{
-			Show(placementId, null);
-		}
-
 		public static void Show(string placementId, ShowOptions options)
 		{
 			Debug.Log("Advertisement: video shown in " + placementId);

@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public class Camera : Behaviour
 	{
-		public Ray ScreenPointToRay(Vector3 pos) { return new Ray(new Vector3(pos.x, pos.y, 0), Vector3.forward); }
+		public Ray ScreenPointToRay(Vector3 pos) { return new Ray { origin = new Vector3(pos.x, pos.y, 0) }; }
 	}
 
 	public class Collider : Component
@@ -31,7 +31,6 @@ namespace UnityEngine
 			return true;
 		}
 		public bool Play(string animation) { return Play(); }
-		public void Stop() { playingUntil = 0; }
 	}
 
 	public class AudioSource : Behaviour

@@ -11,9 +11,8 @@ namespace UnityEngine
 {
 	public class Object
 	{
-		string _name;
 		internal bool destroyed;
-		public virtual string name { get { return _name; } set { _name = value; } }
+		public virtual string name { get; set; }
 
 		// As in Unity, a destroyed object compares equal to null.
 		public static bool operator ==(Object a, Object b)
@@ -22,7 +21,6 @@ namespace UnityEngine
 			return an || bn ? an && bn : ReferenceEquals(a, b);
 		}
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
-		public static implicit operator bool(Object o) { return o != null; }
 		public override bool Equals(object o) { return ReferenceEquals(this, o); }
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -32,43 +30,24 @@ namespace UnityEngine
 			if (obj != null && !PlayerLoop.destroys.Contains(obj)) PlayerLoop.destroys.Add(obj);
 		}
 
+		// The game destroys whole game objects only.
 		public static void DestroyImmediate(Object obj)
 		{
-			if (obj == null || obj is Transform) return;
-			GameObject g = obj as GameObject;
-			Component c = obj as Component;
-			if (g != null)
-			{
-				if (g.activeInHierarchy) PlayerLoop.Deactivate(g);
-				PlayerLoop.Kill(g);
-				g.transform.Attach(null);
-			}
-			else if (c != null)
-			{
-				MonoBehaviour m = c as MonoBehaviour;
-				if (m != null)
-				{
-					m.Sleep(true);
-					if (m.awoken) PlayerLoop.Send(m, "OnDestroy");
-				}
-				c.destroyed = true;
-				c.gameObject.components.Remove(c);
-			}
-			else obj.destroyed = true;
+			GameObject g = (GameObject)obj;
+			if (g == null) return;
+			if (g.activeInHierarchy) PlayerLoop.Deactivate(g);
+			PlayerLoop.Kill(g);
+			g.transform.Attach(null);
 		}
 
 		// One scene only: nothing is ever unloaded.
 		public static void DontDestroyOnLoad(Object target) { }
 
-		public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
-
-		// Deep copy of a GameObject hierarchy (or of the one holding the given component); references
-		// that point inside the copied hierarchy are pointed at their copies.
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
+		// Deep copy of a GameObject hierarchy (the game copies nothing else); references that point
+		// inside the copied hierarchy are pointed at their copies.
+		public static Object Instantiate(Object original, Transform parent)
 		{
-			GameObject src = original as GameObject;
-			if (src == null && original is Component) src = ((Component)(Object)original).gameObject;
-			if (src == null) return (T)((Object)original).MemberwiseClone();
+			GameObject src = (GameObject)original;
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var pairs = new List<Component>();
 			GameObject copy = CloneTree(src, map, pairs);
@@ -76,7 +55,7 @@ namespace UnityEngine
 			copy.name = src.name + "(Clone)";
 			copy.transform.Attach(parent);
 			if (copy.activeInHierarchy) PlayerLoop.Activate(copy);
-			return (T)map[original];
+			return copy;
 		}
 
 		static GameObject CloneTree(GameObject s, Dictionary<object, object> map, List<Component> pairs)
@@ -140,7 +119,6 @@ namespace UnityEngine
 		public Transform transform { get; private set; }
 		public bool activeSelf { get; internal set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -150,8 +128,6 @@ namespace UnityEngine
 			components.Add(transform);
 			PlayerLoop.objects.Add(this);
 		}
-
-		public GameObject gameObject { get { return this; } }
 
 		public bool activeInHierarchy
 		{
@@ -215,18 +191,14 @@ namespace UnityEngine
 
 	public class Component : Object
 	{
-		GameObject _gameObject;
 		internal bool awoken, enabledSent, started, startQueued;
 
-		public GameObject gameObject { get { return _gameObject; } internal set { _gameObject = value; } }
-		public Transform transform { get { return _gameObject.transform; } }
-		public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
+		public GameObject gameObject { get; internal set; }
+		public Transform transform { get { return gameObject.transform; } }
+		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
 
-		public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public void SendMessage(string methodName, object value = null) { _gameObject.SendMessage(methodName, value); }
+		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
 
 	// Positions have no rotation: world position = parent's position + parent's lossy scale * localPosition.
@@ -253,19 +225,15 @@ namespace UnityEngine
 		}
 
 		// Setting the parent keeps the local values.
-		public Transform parent { get { return _parent; } set { SetParent(value, false); } }
-
-		public void SetParent(Transform p, bool worldPositionStays = true)
+		public Transform parent
 		{
-			Vector3 pos = position, scale = lossyScale;
-			bool before = gameObject.activeInHierarchy;
-			Attach(p);
-			if (worldPositionStays)
+			get { return _parent; }
+			set
 			{
-				position = pos;
-				localScale = _parent == null ? scale : Divide(scale, _parent.lossyScale);
+				bool before = gameObject.activeInHierarchy;
+				Attach(value);
+				PlayerLoop.Changed(gameObject, before);
 			}
-			PlayerLoop.Changed(gameObject, before);
 		}
 
 		internal void Attach(Transform p)
@@ -344,10 +312,7 @@ namespace UnityEngine
 		{
 			PlayerLoop.invokes.Add(new PlayerLoop.Invocation { owner = this, method = methodName, at = PlayerLoop.now + time });
 		}
-		public void CancelInvoke() { PlayerLoop.invokes.RemoveAll(i => i.owner == this); }
 		public void CancelInvoke(string methodName) { PlayerLoop.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-		public bool IsInvoking() { return PlayerLoop.invokes.Exists(i => i.owner == this); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.invokes.Exists(i => i.owner == this && i.method == methodName); }
 
 		// Runs the routine up to its first yield at once; the rest runs in later frames.
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -374,9 +339,8 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal bool done;
 		internal double resumeAt;
-		internal Coroutine waitFor;
 
-		internal bool Ready { get { return waitFor != null ? waitFor.done : PlayerLoop.now >= resumeAt - PlayerLoop.Epsilon; } }
+		internal bool Ready { get { return PlayerLoop.now >= resumeAt - PlayerLoop.Epsilon; } }
 
 		internal void Advance()
 		{
@@ -384,11 +348,9 @@ namespace UnityEngine
 			try { more = routine.MoveNext(); }
 			catch (Exception e) { PlayerLoop.Report(e); more = false; }
 			if (!more) { done = true; return; }
-			object y = routine.Current;
-			waitFor = y as Coroutine;
-			resumeAt = PlayerLoop.now;
-			if (y is WaitForSeconds) resumeAt += ((WaitForSeconds)y).seconds;
-			else if (y is IEnumerator) waitFor = owner.StartCoroutine((IEnumerator)y);
+			// The game yields WaitForSeconds or a finished request (next frame).
+			WaitForSeconds w = routine.Current as WaitForSeconds;
+			resumeAt = PlayerLoop.now + (w != null ? w.seconds : 0);
 		}
 	}
 
@@ -402,7 +364,6 @@ namespace UnityEngine
 	{
 		public static float time { get { return (float)PlayerLoop.now; } }
 		public static float deltaTime { get; internal set; }
-		public static float realtimeSinceStartup { get { return time; } }
 	}
 
 	// The frame driver the host calls, and the registry of live objects.

@@ -3,7 +3,6 @@
 // platform (UnityEngine.SocialPlatforms).
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Net.Http;
 using System.Security.Cryptography;
@@ -37,45 +36,41 @@ namespace UnityEngine
 				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(FilePath)))
 					foreach (JsonProperty kind in doc.RootElement.EnumerateObject())
 						foreach (JsonProperty p in kind.Value.EnumerateObject())
-							data[p.Name] = kind.Name == "int" ? p.Value.GetInt32() : kind.Name == "float" ? (object)p.Value.GetSingle() : p.Value.GetString();
+							data[p.Name] = kind.Name == "int" ? p.Value.GetInt32() : (object)p.Value.GetString();
 				return data;
 			}
 		}
 
 		public static int GetInt(string key, int defaultValue = 0) { object v; return Data.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) { object v; return Data.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return Data.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 		public static void SetInt(string key, int value) { Data[key] = value; }
-		public static void SetFloat(string key, float value) { Data[key] = value; }
 		public static void SetString(string key, string value) { Data[key] = value ?? ""; }
 		public static bool HasKey(string key) { return Data.ContainsKey(key); }
 		public static void DeleteKey(string key) { Data.Remove(key); }
-		public static void DeleteAll() { data = new Dictionary<string, object>(); }
 		// PlayerLoop.Reset: what was not saved is gone, as when the process ends; the file is read again.
 		internal static void Forget() { data = null; }
 
 		public static void Save()
 		{
 			var file = new SortedDictionary<string, SortedDictionary<string, object>>();
-			foreach (string kind in new[] { "int", "float", "string" }) file[kind] = new SortedDictionary<string, object>();
-			foreach (KeyValuePair<string, object> p in Data)
-				file[p.Value is int ? "int" : p.Value is float ? "float" : "string"][p.Key] = p.Value;
+			foreach (string kind in new[] { "int", "string" }) file[kind] = new SortedDictionary<string, object>();
+			foreach (KeyValuePair<string, object> p in Data) file[p.Value is int ? "int" : "string"][p.Key] = p.Value;
 			File.WriteAllText(FilePath, JsonSerializer.Serialize(file, new JsonSerializerOptions { WriteIndented = true }));
 		}
 	}
 
 	public static class Application
 	{
-		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static bool isEditor { get { return false; } }
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+		public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
+		// Reachable unless the host says otherwise.
+		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 	}
 
 	public static class Screen
 	{
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static int sleepTimeout { get; set; }
 	}
 
 	public static class SystemInfo
@@ -88,39 +83,32 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, Texture2D> loaded = new Dictionary<string, Texture2D>();
-		public static Object Load(string path)
+		public static T Load<T>(string path) where T : Object
 		{
 			Texture2D t;
 			if (!loaded.TryGetValue(path, out t)) loaded[path] = t = new Texture2D { name = path };
-			return t;
+			return t as T;
 		}
-		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 	}
 
 	public class WWWForm
 	{
 		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString(CultureInfo.InvariantCulture)); }
 	}
 
-	// The request is made at once, synchronously: a form POST (or a GET without a form); then isDone.
+	// The form POST is made at once, synchronously: the reply is there when the constructor returns.
 	public class WWW
 	{
 		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(15) };
-		public string url { get; private set; }
 		public string text { get; private set; }
 		public string error { get; private set; }
-		public bool isDone { get; private set; }
 
-		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			try
 			{
-				var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post, url);
-				if (form != null) request.Content = new FormUrlEncodedContent(form.fields);
+				var request = new HttpRequestMessage(HttpMethod.Post, url) { Content = new FormUrlEncodedContent(form.fields) };
 				HttpResponseMessage response = http.Send(request);
 				text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
 				if (!response.IsSuccessStatusCode) error = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -130,7 +118,6 @@ namespace UnityEngine
 				text = "";
 				error = e.Message;
 			}
-			isDone = true;
 		}
 	}
 
@@ -154,14 +141,11 @@ namespace UnityEngine
 
 		static readonly LocalUser user = new LocalUser();
 		public static ILocalUser localUser { get { return user; } }
-		// Every score reported: (leaderboard id, score), in order.
-		public static readonly List<KeyValuePair<string, long>> ReportedScores = new List<KeyValuePair<string, long>>();
 		// The last progress reported per achievement id.
 		public static readonly Dictionary<string, double> ReportedProgress = new Dictionary<string, double>();
 
 		public static void ReportScore(long score, string board, Action<bool> callback)
 		{
-			ReportedScores.Add(new KeyValuePair<string, long>(board, score));
 			if (callback != null) callback(true);
 		}
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
