@@ -11,15 +11,6 @@ namespace Tests
 {
 	public class DataTests
 	{
-		// example/try.txt: folder "LEVEL 01" under "Stage 1" with a 3x3 level (up, up, right), to build.
-		public static readonly string[] MakeLevel =
-		{
-			"call CollectButton.OnClick", "call EditorButton.OnClick", "call \"dir_Stage 11\".OnClick", "call NewFolder.OnClick",
-			"set FolderName LEVEL 01", "call SaveFolder.OnClick", "call \"dir_LEVEL 016\".OnClick",
-			"call EditorScreen.NewLevel 3 3 false \"First steps\"", "tap 0 0", "call StartButton.OnClick",
-			"swipe 0 0", "swipe 0 100", "swipe 0 100", "swipe 100 0", "call SaveButton.OnClick", "set ToBuild true", "call SavePrefs.OnClick"
-		};
-
 		static Dictionary<string, object> Progress(int steps, int star)
 		{
 			string p = "{\"1\":{\"steps\":" + steps + ",\"best\":" + steps + ",\"star\":" + star + "}}";
@@ -32,7 +23,7 @@ namespace Tests
 		{
 			using (Game g = new Game())
 			{
-				g.Run(MakeLevel);
+				g.Run(Game.TryLines());
 				g.Restart();
 				Assert.Contains("== Victory", g.Run("call PlayButton.OnClick", "call 0_0.OnClick", "swipe 0 100", "swipe 0 100", "swipe 100 0"));
 				g.Restart();
@@ -101,10 +92,7 @@ namespace Tests
 				Assert.Equal(Tournament.Id, Tournament.TournamentId);
 				Tournament.ChalangeIndex = 2;
 				int track = Tournament.UpdateTrack;
-				string screen = "";
-				foreach (char c in g.Host.Run("path").Split("path:")[1].Where(char.IsLetter))
-					screen = g.Run(c == 'R' ? "swipe 100 0" : c == 'L' ? "swipe -100 0" : c == 'U' ? "swipe 0 100" : "swipe 0 -100");
-				Assert.Contains("== EndChalangeScreen", screen);
+				Assert.Contains("== EndChalangeScreen", g.Solve());
 				Assert.Equal(track, Tournament.UpdateTrack);
 				Server.GetTop();
 				g.Run("wait 0.1");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Example;
 using UnityEngine;
@@ -11,7 +10,6 @@ namespace Tests
 	public class PlayTests
 	{
 		const string R = "swipe 100 0", L = "swipe -100 0", U = "swipe 0 100", D = "swipe 0 -100";
-		static readonly Dictionary<string, string> Swipes = new Dictionary<string, string> { { "R", R }, { "L", L }, { "U", U }, { "D", D } };
 
 		static Battle B { get { return Battle.Instance; } }
 		static int[] Colors() { return B.Boxes.Select(x => x.ColorIndex).ToArray(); }
@@ -160,11 +158,7 @@ namespace Tests
 				for (int round = 0; round < 3; round++)
 				{
 					sizes.Add(B.BattleWidth + "x" + B.BattleHeight);
-					string path = g.Run("path").Split('\n').Last(l => l.StartsWith("path:"));
-					foreach (string m in path.Substring(5).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
-					{
-						if (GameData.Tournament.ChalangeIndex == round) s = g.Run(Swipes[m]);
-					}
+					s = g.Solve();
 					Assert.Equal(round + 1, GameData.Tournament.ChalangeIndex);
 				}
 				Assert.Equal(new[] { "3x3", "4x4", "3x3" }, sizes);
@@ -182,9 +176,7 @@ namespace Tests
 		{
 			using (Game g = new Game())
 			{
-				string dir = AppContext.BaseDirectory;
-				while (!File.Exists(Path.Combine(dir, "example", "try.txt"))) dir = Path.GetDirectoryName(dir);
-				g.Run(File.ReadAllLines(Path.Combine(dir, "example", "try.txt")));
+				g.Run(Game.TryLines());
 				g.Run("call EditorHome.OnClick", "call \"dir_Stage 11\".OnClick", "call NewFolder.OnClick", "set FolderName LEVEL 02",
 					"call SaveFolder.OnClick", "call \"dir_LEVEL 027\".OnClick", "call EditorScreen.NewLevel 3 3 false Second", "tap 0 0",
 					"call StartButton.OnClick", "swipe 0 0", R, "call SaveButton.OnClick", "set ToBuild true", "call SavePrefs.OnClick");

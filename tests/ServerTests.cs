@@ -14,7 +14,7 @@ namespace Tests
 		{
 			using (Game g = new Game())
 			{
-				g.Run(DataTests.MakeLevel);
+				g.Run(Game.TryLines());
 				Level saved = LevelData.Selected.Level;
 				Assert.Equal(3, saved.Path.Length);
 				g.Restart();

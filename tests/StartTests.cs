@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -10,27 +9,11 @@ namespace Tests
 {
 	public class StartTests
 	{
-		static string[] TryLines()
-		{
-			string d = AppContext.BaseDirectory;
-			while (!File.Exists(Path.Combine(d, "example", "try.txt"))) d = Path.GetDirectoryName(d);
-			return File.ReadAllLines(Path.Combine(d, "example", "try.txt")).Where(l => l.Length > 0 && l[0] != '#').ToArray();
-		}
-
 		static string[] EditorLevel(string stage, string folder, string item)
 		{
 			return new[] { "call \"" + stage + "\".OnClick", "call NewFolder.OnClick", "set FolderName " + folder, "call SaveFolder.OnClick",
 				"call \"" + item + "\".OnClick", "call EditorScreen.NewLevel 3 3 false Two", "tap 0 0", "call StartButton.OnClick", "swipe 0 0",
 				"swipe 0 100", "call SaveButton.OnClick", "set ToBuild true", "call SavePrefs.OnClick", "call CancelButton.OnClick", "call EditorHome.OnClick" };
-		}
-
-		static string Solve(Game g)
-		{
-			string p = g.Run("path");
-			string screen = p;
-			foreach (char c in p.Substring(p.LastIndexOf("path:") + 5).Replace(" ", ""))
-				screen = g.Run(c == 'R' ? "swipe 100 0" : c == 'L' ? "swipe -100 0" : c == 'U' ? "swipe 0 100" : "swipe 0 -100");
-			return screen;
 		}
 
 		static void Restart(Game g)
@@ -56,7 +39,7 @@ namespace Tests
 				Assert.StartsWith("== DailyBonusScreen | fish 10", g.Host.Startup);
 				Assert.Contains("Day1/Prize: 10[F]", g.Host.Startup);
 				Assert.StartsWith("== MainScreen | fish 20", g.Run("call CollectButton.OnClick"));
-				g.Run(TryLines());
+				g.Run(Game.TryLines());
 				Restart(g);
 				Assert.StartsWith("== MainScreen | fish 20", g.Host.Startup);
 				Assert.Contains("0_0: level 1, open\n", g.Run("call PlayButton.OnClick"));
@@ -118,7 +101,7 @@ namespace Tests
 			using (Game g = new Game())
 			{
 				g.Run("call CollectButton.OnClick");
-				g.Run(TryLines());
+				g.Run(Game.TryLines());
 				g.Run("call CancelButton.OnClick", "call EditorHome.OnClick");
 				g.Run(EditorLevel("dir_Stage 11", "LEVEL 02", "dir_LEVEL 027"));
 				g.Run(EditorLevel("dir_Stage 22", "LEVEL 01", "dir_LEVEL 018"));
@@ -160,12 +143,12 @@ namespace Tests
 				Assert.NotEqual("", rival);
 				Assert.NotEqual("Player", rival);
 				Assert.StartsWith("== GameScreen", g.Run("wait 2"));
-				s = Solve(g);
+				s = g.Solve();
 				for (int i = 0; i < 5 && Engine.User.Wins == 0; i++)
 				{
 					Assert.StartsWith("== BlizEndScreen", s);
 					g.Run("call BlizEndOk.OnClick", "call BlizButton.OnClick", "wait 2");
-					s = Solve(g);
+					s = g.Solve();
 				}
 				Assert.Equal(1, Engine.User.Wins);
 				Assert.StartsWith("== BlizEndScreen | fish " + (40 + 10 * Engine.User.Lose), s);
@@ -250,7 +233,7 @@ namespace Tests
 			using (Game g = new Game())
 			{
 				g.Run("call CollectButton.OnClick");
-				g.Run(TryLines());
+				g.Run(Game.TryLines());
 				g.Run("call CancelButton.OnClick", "call EditorHome.OnClick", "call \"dir_Stage 11\".OnClick");
 				string s = g.Run("call \"dir_LEVEL 016\".OnPress true");
 				Assert.Contains("-- EditorFolderViewer\n  SaveFolder\n  DeleteFolder\n  CancelFolder\n  FolderName: LEVEL 01", s);
@@ -283,16 +266,16 @@ namespace Tests
 				g.Run("call CollectButton.OnClick");
 				Restart(g);
 				g.Run("call RandomButton.OnClick", "call StartBattleGenerate.OnClick");
-				string s = Solve(g);
+				string s = g.Solve();
 				Assert.StartsWith("== LevelScreen", s);
 				Assert.DoesNotContain("RateProposelWindow", s);
 				Restart(g);
 				g.Run("call RandomButton.OnClick", "call StartBattleGenerate.OnClick");
-				Assert.Contains("-- RateProposelWindow", Solve(g));
+				Assert.Contains("-- RateProposelWindow", g.Solve());
 				Assert.DoesNotContain("RateProposelWindow", g.Run("call RateLater.OnClick"));
 				Assert.Equal(3, PlayerPrefs.GetInt("rate"));
 				g.Run("call StartBattleGenerate.OnClick");
-				s = Solve(g);
+				s = g.Solve();
 				Assert.StartsWith("== LevelScreen", s);
 				Assert.DoesNotContain("RateProposelWindow", s);
 				g.Run("call Engine.OnRateNo");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Example;
 using Xunit;
 
@@ -26,6 +27,30 @@ namespace Tests
 		{
 			string screen = "";
 			foreach (string line in lines) screen = Host.Run(line);
+			return screen;
+		}
+
+		// example/try.txt's commands: the daily bonus, then a 3x3 level (up, up, right) made in the
+		// editor into "Stage 1" / "LEVEL 01", to build.
+		public static string[] TryLines()
+		{
+			string d = AppContext.BaseDirectory;
+			while (!File.Exists(Path.Combine(d, "example", "try.txt"))) d = Path.GetDirectoryName(d);
+			return File.ReadAllLines(Path.Combine(d, "example", "try.txt")).Where(l => l.Length > 0 && l[0] != '#').ToArray();
+		}
+
+		// Swipes the board's recorded solution (the host's path command) until the round is over.
+		public string Solve()
+		{
+			string screen = Host.Run("path");
+			string[] moves = screen.Substring(screen.LastIndexOf("path:") + 5).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			BaseScreen at = UI.CurrentScreen;
+			int round = GameData.Tournament.ChalangeIndex;
+			foreach (string m in moves)
+			{
+				if (UI.CurrentScreen != at || GameData.Tournament.ChalangeIndex != round) break;
+				screen = Host.Run(m == "R" ? "swipe 100 0" : m == "L" ? "swipe -100 0" : m == "U" ? "swipe 0 100" : "swipe 0 -100");
+			}
 			return screen;
 		}
 
