@@ -392,7 +392,15 @@ namespace Example
 			Fill(lv);
 			lv.Ustars.MaxValue = lv.Ucomplexity.MaxValue = 10;
 			OnChange(lv.ToBuild, lv.OnUiChange);
+			lv.LevelName.gameObject.AddComponent<LabelInput>().onChange.Add(new EventDelegate(lv.OnUiChange));
 		}
+	}
+
+	// A name field's input: typing into its label (the set command) runs onChange, as NGUI's input
+	// field does.
+	public class LabelInput : MonoBehaviour
+	{
+		public List<EventDelegate> onChange = new List<EventDelegate>();
 	}
 
 	// The editor's level item wires its check box to itself, as its prefab's inspector did.

@@ -180,11 +180,11 @@ public class BattleInput : MonoBehaviour
         }
 
 
-        // When the reverse player is blocked, a null step keeps its step count in line with the
-        // main player's.
+        // When the reverse player is blocked, its current box is recorded as a step, as the
+        // generator does, so its step count stays in line with the main player's.
         if (!anotherAccess && ReversePlayer.GetActive())
         {
-            ReversePlayer.Steps.Add(null);
+            ReversePlayer.Steps.Add(ReversePlayer.CurrentBox);
             ReversePlayer.Step++;
         }
            

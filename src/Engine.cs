@@ -126,7 +126,6 @@ public class Engine : MonoBehaviour
 
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
         GoogleAnalyticsV4.instance.StartSession();
-        InitAds();
 
         // "rate" counts down one per launch from 3. At 0 the next interstitial slot shows the rate
         // prompt instead. Negative values mean the prompt is finished: -1 for declined, -2 for
@@ -144,6 +143,7 @@ public class Engine : MonoBehaviour
         _gameStart++;
         PlayerPrefs.SetInt("gamestart", _gameStart);
         PlayerPrefs.Save();
+        InitAds();
 
         AuthSocialGame();
     }

@@ -127,7 +127,7 @@ public class LevelLoader : MonoBehaviour {
 
 			// Links the last level of the previous stage to this stage's first; a stage with no
 			// levels gets no link.
-			if (i > 0 && stages[i].Levels.Length != 0)
+			if (i > 0 && stages[i].Levels.Length != 0 && stages[i-1].Levels.Length != 0)
 			{
 				stages[i-1].Levels[stages[i-1].Levels.Length - 1].Next = stages[i].Levels[0];
 			}

@@ -72,7 +72,7 @@ public class Tutorial : MonoBehaviour
 			// stand on now, with -1 meaning the start box.
 			var index = Battle.Instance.Player.Step - 1; 
 
-			if(Battle.Instance.LevelPath.Count < index + 1)
+			if(Battle.Instance.LevelPath.Count <= index + 1)
 			{
 				_path = false; 
 			}

@@ -199,6 +199,31 @@ namespace Tests
 			}
 		}
 
+		// Issue 12, job 5: ads are paced by the launch count: the video interstitial after the fifth launch, none early in a first launch.
+		[Fact]
+		public void AdsPacedByLaunchCount()
+		{
+			using (Game g = new Game())
+			{
+				g.Run("call CollectButton.OnClick");
+				PlayerPrefs.SetInt("gamestart", 5);
+				PlayerPrefs.SetInt("rate", -1);
+				PlayerPrefs.Save();
+				g.Restart();
+				g.Run("call RandomButton.OnClick", "call StartBattleGenerate.OnClick");
+				Assert.StartsWith("== LevelScreen", g.Solve());
+				Assert.Contains("Advertisement: video shown", g.Host.Log);
+			}
+			using (Game g = new Game())
+			{
+				g.Run("call CollectButton.OnClick", "call RandomButton.OnClick", "call StartBattleGenerate.OnClick");
+				Assert.StartsWith("== LevelScreen", g.Solve());
+				Assert.Contains("Ad break", g.Host.Log);
+				Assert.DoesNotContain("InterstitialAd: shown", g.Host.Log);
+				Assert.Empty(PlayerLoop.Errors);
+			}
+		}
+
 		// Job 6: undo spends a saved charge; at zero the charge window's video refills them to 21.
 		[Fact]
 		public void UndoChargesAndRefill()
@@ -224,7 +249,7 @@ namespace Tests
 			}
 		}
 
-		// Job 6: reset restores the start; the help tooltip, hint playback by video, and the help path from the third hint.
+		// Job 6, issue 10: reset restores the start; the help tooltip, hint playback by video, and the help path from the third hint to victory.
 		[Fact]
 		public void ResetAndHints()
 		{
@@ -250,6 +275,9 @@ namespace Tests
 				Assert.False(B.IsPlayPath);
 				Assert.True(Tutorial.IsActive);
 				Assert.True(On("LineRight"));
+				g.Run(R, R);
+				Assert.True(On("LineTop"));
+				Assert.StartsWith("== Victory", g.Run(U));
 				Assert.Empty(PlayerLoop.Errors);
 			}
 		}

@@ -8,24 +8,29 @@ namespace Tests
 {
 	public class ServerTests
 	{
-		// Issue 5: a level saved from the editor comes back after a restart as the catalogue's first level, board unchanged.
+		// Issue 5, 12: a level saved from the editor comes back after a restart as the catalogue's level, board unchanged,
+		// also behind an empty first stage.
 		[Fact]
 		public void SavedLevelLoadsAsCatalogueLevel()
 		{
 			using (Game g = new Game())
 			{
-				g.Run(Game.TryLines());
+				g.Run("call CollectButton.OnClick", "call EditorButton.OnClick");
+				g.Run(StartTests.EditorLevel("dir_Stage 22", "LEVEL 01", "dir_LEVEL 016"));
 				Level saved = LevelData.Selected.Level;
-				Assert.Equal(3, saved.Path.Length);
+				Assert.Single(saved.Path);
 				g.Restart();
-				Assert.Single(GameData.Game.Stages[0].Levels);
-				Assert.Empty(GameData.Game.Stages[1].Levels);
-				Level level = GameData.Game.Stages[0].Levels[0];
+				Assert.Empty(GameData.Game.Stages[0].Levels);
+				Assert.Single(GameData.Game.Stages[1].Levels);
+				Level level = GameData.Game.Stages[1].Levels[0];
 				Assert.NotSame(saved, level);
 				Assert.Equal(new[] { saved.Width, saved.Height, saved.StartBox }, new[] { level.Width, level.Height, level.StartBox });
 				Assert.Equal(saved.Colors, level.Colors);
 				Assert.Equal(saved.Path, level.Path);
-				Assert.Equal(1, level.GlobalId);
+				Assert.Equal(1001, level.GlobalId);
+				string s = g.Run("call PlayButton.OnClick", "swipe -150 0");
+				Assert.Contains("StageTitle: Stage 2", s);
+				Assert.Contains("PopupStars: 0", s);
 				Assert.Empty(PlayerLoop.Errors);
 			}
 		}

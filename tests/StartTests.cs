@@ -9,7 +9,7 @@ namespace Tests
 {
 	public class StartTests
 	{
-		static string[] EditorLevel(string stage, string folder, string item)
+		internal static string[] EditorLevel(string stage, string folder, string item)
 		{
 			return new[] { "call \"" + stage + "\".OnClick", "call NewFolder.OnClick", "set FolderName " + folder, "call SaveFolder.OnClick",
 				"call \"" + item + "\".OnClick", "call EditorScreen.NewLevel 3 3 false Two", "tap 0 0", "call StartButton.OnClick", "swipe 0 0",
@@ -52,22 +52,22 @@ namespace Tests
 			}
 		}
 
-		[Fact] // Job 2: LangScreen restores the saved language; a toggle saves it and Localization follows.
+		[Fact] // Job 2 / issue 9: LangScreen restores the saved language; a toggle saves it and the labels follow.
 		public void LanguageSwitchedSavedAndRestored()
 		{
 			using (Game g = new Game())
 			{
 				g.Run("call CollectButton.OnClick");
-				string s = g.Run("call LangButton.OnClick");
-				Assert.Contains("English [on]", s);
-				Assert.Contains("Russian [off]", s);
+				Assert.Contains("English [on]\n  Russian [off]", g.Run("call LangButton.OnClick"));
 				Assert.Contains("English [off]", g.Run("set Russian true"));
-				Assert.Equal("Russian", PlayerPrefs.GetString("Language"));
+				Assert.Contains("StageTitle: Этап 1", g.Run("call LangBack.OnClick", "call PlayButton.OnClick"));
 				Localization.language = "English";
 				Restart(g);
-				Assert.Contains("English [off]\n  Russian [on]", g.Run("call LangButton.OnClick"));
+				Assert.Contains("NotEnoughFish: Не хватает рыбы! Нужно ещё 80[F]", g.Run("call OnlineButton.OnClick"));
+				Assert.Contains("English [off]\n  Russian [on]", g.Run("call OnlineBack.OnClick", "call LangButton.OnClick"));
+				g.Run("set English true");
+				Assert.Contains("StageTitle: Stage 1", g.Run("call LangBack.OnClick", "call PlayButton.OnClick"));
 				Assert.Empty(PlayerLoop.Errors);
-				Assert.Equal("Russian", Localization.language);
 			}
 		}
 
@@ -227,7 +227,7 @@ namespace Tests
 			}
 		}
 
-		[Fact] // Job 12: folder rename and delete, level viewer (ratings and averages, rename, clone, remove), sorting, moving a level.
+		[Fact] // Job 12, issue 11: folders, level viewer (ratings, rename alone, clone, remove), sorting, moving, a mirrored level saved.
 		public void EditorFoldersViewerSortingAndMove()
 		{
 			using (Game g = new Game())
@@ -254,6 +254,12 @@ namespace Tests
 				Assert.DoesNotContain("LEVEL 05", g.Run("call EditorBack.OnClick", "call EditorButton.OnClick", "call \"dir_Stage 11\".OnClick"));
 				s = g.Run("call dir_0.OnClick", "call \"dir_Stage 22\".OnClick");
 				Assert.Contains("lvl_Easy1/Name: EASY\n  lvl_Easy1/Stars: 2", s);
+				Assert.Contains("lvl_Easy1/Name: PLAIN", g.Run("call lvl_Easy1.OnClick", "set LevelName Plain", "call SavePrefs.OnClick"));
+				g.Run("call CancelButton.OnClick", "call EditorScreen.NewLevel 3 3 true Bump", "tap 0 0", "call StartButton.OnClick", "tap 0 2",
+					"call ReverseButton.OnClick", "swipe 0 0", "swipe 100 0", "call SaveButton.OnClick");
+				Restart(g);
+				s = g.Run("call EditorButton.OnClick", "call \"dir_Stage 22\".OnClick", "call lvl_Bump3.OnClick");
+				Assert.Contains("Size: SIZE: 3 x 3", s);
 				Assert.Empty(PlayerLoop.Errors);
 			}
 		}
