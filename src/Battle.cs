@@ -475,8 +475,7 @@ public class Battle : MonoBehaviour
 
     /// <summary>
     /// Each hint request restarts the level. From the third request onward the tutorial's help path
-    /// is shown instead of automatic playback. The first step is delayed 0.25 s past the reveal
-    /// animation.
+    /// is shown instead of automatic playback. The first step is delayed 0.25 s after the request.
     /// </summary>
     public void PlayPath()
     {
@@ -494,7 +493,7 @@ public class Battle : MonoBehaviour
         {
             IsPlayPath = true;
             _pathIndex = 0;
-            _timeDelay = Animated + 0.25f;
+            _timeDelay = Time.time + 0.25f;
         }
 
         Engine.User.HelpCount++;
@@ -795,7 +794,7 @@ public class Battle : MonoBehaviour
                 }
                 else
                 {
-                    res.UpdateCost(Get(ReversePlayer.CurrentBox.x + 1, ReversePlayer.CurrentBox.y), Get(ReversePlayer.CurrentBox.x - 1, ReversePlayer.CurrentBox.y), Get(ReversePlayer.CurrentBox.x, ReversePlayer.CurrentBox.y + 1), Get(ReversePlayer.CurrentBox.x, ReversePlayer.CurrentBox.y - 1));
+                    ReversePlayer.CurrentBox.UpdateCost(Get(ReversePlayer.CurrentBox.x + 1, ReversePlayer.CurrentBox.y), Get(ReversePlayer.CurrentBox.x - 1, ReversePlayer.CurrentBox.y), Get(ReversePlayer.CurrentBox.x, ReversePlayer.CurrentBox.y + 1), Get(ReversePlayer.CurrentBox.x, ReversePlayer.CurrentBox.y - 1));
                 }
             }
         }
@@ -1359,6 +1358,8 @@ public class Battle : MonoBehaviour
         }
         Box.Selected.Type = Box.Selected.MoveBox == 0 ? Box.BoxType.None : Box.BoxType.Move;
         Box.Selected.UpdateArrow();
+        UpdateWarpBoxes();
+        UpdateRotateBoxes();
     }
 
     public void OnWarp()
@@ -1374,6 +1375,7 @@ public class Battle : MonoBehaviour
         Box.Selected.Unlock = false;
 
         UpdateWarpBoxes();
+        UpdateRotateBoxes();
     }
 
     public void OnRotateArrow()
@@ -1385,6 +1387,7 @@ public class Battle : MonoBehaviour
         }
         Box.Selected.Type = Box.Selected.RotateBox == 0 ? Box.BoxType.None : Box.BoxType.RotateMove;
         Box.Selected.UpdateRotateArrow();
+        UpdateWarpBoxes();
         UpdateRotateBoxes();
     }
 
@@ -1398,6 +1401,8 @@ public class Battle : MonoBehaviour
         {
             Box.Selected.Type = Box.BoxType.Lock;
         }
+        UpdateWarpBoxes();
+        UpdateRotateBoxes();
     }
 
     /// <summary>

@@ -25,10 +25,10 @@ public class EditorLevelItem : MonoBehaviour
         if (Level != null && Level.Change != _change) {
             _change = Level.Change;
             Name.text = Level.Name.ToUpper();
-            // Ratings are shown scaled by 9 and rounded, e.g. 0.5 shows as "5" (4.5 rounds to even
-            // in .NET formatting).
-            Stars.text = (9 * Level.AverageStars).ToString("0");
-            Complexity.text = (9 * Level.AverageComplexity).ToString("0");
+            // Ratings are shown scaled by 10, as in the level viewer, and rounded, e.g. 0.7 shows
+            // as "7".
+            Stars.text = (10 * Level.AverageStars).ToString("0");
+            Complexity.text = (10 * Level.AverageComplexity).ToString("0");
             Icon.spriteName = Level.ToBuild ? ICO_DEFAULT_FILE : ICO_FILE;
         }
     }

@@ -297,13 +297,14 @@ public class Engine : MonoBehaviour
         }
      
        
-        // A Unity video and an AdMob interstitial can both fire in the same call, because there is
-        // no return after the video.
+        // A Unity video, when one is due and ready, takes the slot instead of an AdMob
+        // interstitial.
         if (_videoAds && Advertisement.IsReady("defaultZone"))
         {
             _videoAds = false;
             _nextInterstitial = Time.time + 120f;
             Advertisement.Show("defaultZone", null);
+            return true;
         }
         return ShowInterstitialProcess();
     }
@@ -378,7 +379,8 @@ public class Engine : MonoBehaviour
             }
 
             // The reward is stored and granted later by ShowVideoAction after the proposal window
-            // is confirmed. A newer request overwrites an older one.
+            // is confirmed, or at once for None, which has no window. A newer request overwrites
+            // an older one.
             _success = success;
             _event = @event;
             switch (@event)
@@ -391,6 +393,9 @@ public class Engine : MonoBehaviour
                     break;
                 case VideoAdsEvent.Fish:
                     UI.ShowWindow("FishProposelWindow");
+                    break;
+                case VideoAdsEvent.None:
+                    Instance.ShowVideoAction();
                     break;
 
             }
@@ -434,9 +439,9 @@ public class Engine : MonoBehaviour
 
     public static string ConvertTime(float time)
     {
-        // Formats as minutes:seconds. For example, 125 gives "2:05". The seconds value is a float,
-        // so it is rounded by the format.
-        return string.Format("{0}:{1:00}", (int)(time / 60f), time % 60f);
+        // Formats as minutes:seconds. For example, 125 gives "2:05". Seconds are cut to whole
+        // seconds like the minutes, so 119.7 gives "1:59".
+        return string.Format("{0}:{1:00}", (int)(time / 60f), (int)(time % 60f));
     }
 
     [ContextMenu("ResetTournament")]
@@ -527,7 +532,7 @@ public class Engine : MonoBehaviour
         if (AssertSocialAuthorized())
         {
             Social.ShowAchievementsUI();
-            GoogleAnalyticsV4.instance.LogScreen("Leaderboard");
+            GoogleAnalyticsV4.instance.LogScreen("Achievements");
         }
     }
 

@@ -73,7 +73,7 @@ public class LevelLoader : MonoBehaviour {
 
 	/// <summary>
 	/// Finds levels in folders "LEVEL 01" to "LEVEL 30" under the stage folder; the level's Id
-	/// becomes that folder number.
+	/// becomes that folder number. A missing stage folder gives a stage with no levels.
 	/// </summary>
 	private static GameData.Stage GetStage(List<EditorFolder> folders, List<LevelData> levels, string stageName)
 	{
@@ -83,7 +83,7 @@ public class LevelLoader : MonoBehaviour {
 		result.Name = stageName;
 		//Собираем уровни
 		List<GameData.Level> levs = new List<GameData.Level>();
-		for(int i = 1; i <= 30; i++)
+		for(int i = 1; stage != null && i <= 30; i++)
 		{
 			EditorFolder lvl = GetFolder(folders, "LEVEL " + i.ToString("00"), stage.Id);
 			if(lvl != null)

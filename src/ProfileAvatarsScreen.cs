@@ -5,7 +5,7 @@ public class ProfileAvatarsScreen : BaseScreen {
 	public GameObjectPull Pull;
 	public UIGrid Grid;
 	public UILabel CurrentFish;
-	private int _lastFish;
+	private int _lastFish = -1;
 
 	#region Overrides
 	/// <summary>

@@ -28,10 +28,11 @@ public class ProfileTopScreen : BaseScreen {
 		StartToggle.value = true;
 		OnWorld();
 
-		// A counter of 0 means no top has been received yet, so it is requested.
+		// A counter of 0 means no top has been received yet, so the blitz top shown here is
+		// requested.
 		if(GameData.Tournament.UpdateTrack == 0)
 		{
-			Server.GetTop();
+			Server.GetBlitzTop();
 		}
 	}
 	#endregion Overrides

@@ -126,7 +126,7 @@ public class Server
 			GameData.Tournament.World[i] = new GameData.TournamentUser()
 			{
 				Id = world[i].ToStr("uid"),
-				Name = DecodeName(world[i].ToStr("uname", "Player")),
+				Name = DecodeName(world[i].ToStr("uname", EncodeName("Player"))),
 				Score = world[i].ToInt("uscore", 0),
 				Avatar = GameData.Avatars.items[world[i].ToInt("uavatar", 0)],
 			}; 
@@ -154,7 +154,7 @@ public class Server
 			GameData.Tournament.Friends[i] = new GameData.TournamentUser()
 			{
 				Id = friends[i].ToStr("uid"),
-				Name = DecodeName(friends[i].ToStr("uname", "unknown")),
+				Name = DecodeName(friends[i].ToStr("uname", EncodeName("unknown"))),
 				Score = friends[i].ToInt("uscore", 0),
 				Avatar = GameData.Avatars.items[friends[i].ToInt("uavatar", 0)],
 			}; 
@@ -267,7 +267,7 @@ public class Server
 			top[i] = new GameData.BlitzUser()
 			{
 				Id = hash[i].ToStr("uid"),
-				Name = DecodeName(hash[i].ToStr("uname", "Player")),
+				Name = DecodeName(hash[i].ToStr("uname", EncodeName("Player"))),
 				Wins = hash[i].ToInt("uwins", 0),
 				DailyWins = hash[i].ToInt("udailywins", 0),
 				League = hash[i].ToInt("uleague", 0),

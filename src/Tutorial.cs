@@ -284,6 +284,8 @@ public class Tutorial : MonoBehaviour
 	{
 		_path = false; 
 		_phase = -1; 
+		_nextPhase = 0f; 
+		_pathUpdate = false; 
 		AccessMove.x = 0f; 
 		AccessMove.y = 0f; 
 

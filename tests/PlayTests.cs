@@ -224,7 +224,7 @@ namespace Tests
 			}
 		}
 
-		// Job 6: undo spends a saved charge; at zero the charge window's video refills them to 21.
+		// Job 6, issue 16: undo spends a saved charge; at zero the charge window's video refills them to 21; a plain video (no window) rewards.
 		[Fact]
 		public void UndoChargesAndRefill()
 		{
@@ -245,6 +245,9 @@ namespace Tests
 				Assert.Equal(1, B.Player.Step);
 				g.Run("call ChargeOk.OnClick");
 				Assert.Equal(21, B.BackCharge.Value);
+				bool rewarded = false;
+				Engine.ShowVideoAds(() => rewarded = true);
+				Assert.True(rewarded);
 				Assert.Empty(PlayerLoop.Errors);
 			}
 		}

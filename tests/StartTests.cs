@@ -95,7 +95,7 @@ namespace Tests
 			}
 		}
 
-		[Fact] // Job 4: five stages from the server, tiles open in turn, paging by swipe, star gate, free build's more-levels link.
+		[Fact] // Job 4, issue 16: five stages from the server (a missing stage folder gives an empty stage), tiles open in turn, paging by swipe, star gate, free build's more-levels link.
 		public void StageMapOpensTilesInTurnPagesAndGates()
 		{
 			using (Game g = new Game())
@@ -105,8 +105,10 @@ namespace Tests
 				g.Run("call CancelButton.OnClick", "call EditorHome.OnClick");
 				g.Run(EditorLevel("dir_Stage 11", "LEVEL 02", "dir_LEVEL 027"));
 				g.Run(EditorLevel("dir_Stage 22", "LEVEL 01", "dir_LEVEL 018"));
+				g.Run("call EditorButton.OnClick", "call \"dir_Stage 33\".OnPress true", "call DeleteFolder.OnClick");
 				Restart(g);
 				Assert.Equal(5, GameData.Game.Stages.Length);
+				Assert.Empty(GameData.Game.Stages[2].Levels);
 				string s = g.Run("call PlayButton.OnClick");
 				Assert.Contains("0_0: level 1, open\n  0_1: level 2, closed\n", s);
 				Assert.StartsWith("== StageScreen", g.Run("call 0_1.OnClick"));
@@ -189,7 +191,7 @@ namespace Tests
 			}
 		}
 
-		[Fact] // Job 10: world, daily and league tabs show the server's blitz lists.
+		[Fact] // Job 10, issue 16: world, daily and league tabs show the server's blitz lists, asked for when none has come yet.
 		public void LeaderboardTabsShowServerLists()
 		{
 			using (Game g = new Game())
@@ -208,6 +210,10 @@ namespace Tests
 				s = g.Run("set LeagueTab true");
 				Assert.Contains("Top1/Name: Ann\n  Top1/Score: 7", s);
 				Assert.DoesNotContain("Top2", s);
+				GameData.Tournament.UpdateTrack = 0;
+				GameData.Blitz.World = new GameData.BlitzUser[0];
+				g.Run("call TopBack.OnClick", "call TopButton.OnClick");
+				Assert.Contains(GameData.Blitz.World, u => u.Name == "Bob" && u.Wins == 12);
 				Assert.Empty(PlayerLoop.Errors);
 			}
 		}
@@ -227,7 +233,7 @@ namespace Tests
 			}
 		}
 
-		[Fact] // Job 12, issue 11: folders, level viewer (ratings, rename alone, clone, remove), sorting, moving, a mirrored level saved.
+		[Fact] // Job 12, issues 11 and 16: folders, level viewer (ratings, on the grid's scale too, rename alone, clone, remove), sorting, moving, a mirrored level saved.
 		public void EditorFoldersViewerSortingAndMove()
 		{
 			using (Game g = new Game())
@@ -255,6 +261,8 @@ namespace Tests
 				s = g.Run("call dir_0.OnClick", "call \"dir_Stage 22\".OnClick");
 				Assert.Contains("lvl_Easy1/Name: EASY\n  lvl_Easy1/Stars: 2", s);
 				Assert.Contains("lvl_Easy1/Name: PLAIN", g.Run("call lvl_Easy1.OnClick", "set LevelName Plain", "call SavePrefs.OnClick"));
+				s = g.Run("call Ustars.OnNext", "call Ustars.OnNext", "call Ustars.OnNext", "call Ustars.OnNext", "call Ustars.OnNext", "call SavePrefs.OnClick");
+				Assert.Contains("lvl_Easy1/Stars: 7\n", s);
 				g.Run("call CancelButton.OnClick", "call EditorScreen.NewLevel 3 3 true Bump", "tap 0 0", "call StartButton.OnClick", "tap 0 2",
 					"call ReverseButton.OnClick", "swipe 0 0", "swipe 100 0", "call SaveButton.OnClick");
 				Restart(g);
