@@ -233,9 +233,9 @@ public class Battle : MonoBehaviour
     {
         // Fits the grid into the panel, leaving 100 units of width and 700 of height for UI.
         // Example: a 1100x1900 window and a 4x4 grid give scale min(250, 300) = 250 per box.
-        var pos = RootPanel.GetWindowSize();
+        var windowSize = RootPanel.GetWindowSize();
 
-        var scale = Mathf.Min((pos.x - (EditorMode ? 100 : 100)) / BattleWidth, (pos.y - 700) / BattleHeight);
+        var scale = Mathf.Min((windowSize.x - 100) / BattleWidth, (windowSize.y - 700) / BattleHeight);
         transform.localScale = new Vector3(scale / BoxWidth, scale / BoxHeight);
     }
 
@@ -701,28 +701,19 @@ public class Battle : MonoBehaviour
     /// </summary>
     private void GenerateNextStep()
     {
-        Box l = null;
-        Box r = null;
-        Box t = null;
-        Box b = null;
         var boxes = new Box[4];
         var number = 0;
-        var cost = 0;
+        var candidateCount = 0;
 
         var curx = Player.CurrentBox.x;
         var cury = Player.CurrentBox.y;
 
-        var revDirX = 0;
-        var revDirY = 0;
+        var l = Get(curx - 1, cury);
+        var r = Get(curx + 1, cury);
+        var t = Get(curx, cury + 1);
+        var b = Get(curx, cury - 1);
 
-        l = Get(curx - 1, cury);
-        r = Get(curx + 1, cury);
-        t = Get(curx, cury + 1);
-        b = Get(curx, cury - 1);
-
-        Box first = null;
-        number = 0;
-        cost = 0;
+        Box cheapest = null;
         if (l == Player.LastBox)
             l = null;
         if (r == Player.LastBox)
@@ -734,52 +725,52 @@ public class Battle : MonoBehaviour
 
         if (l != null)
         {
-            first = l;
+            cheapest = l;
         }
         if (r != null)
         {
-            if (first == null || first.Cost > r.Cost)
-                first = r;
+            if (cheapest == null || cheapest.Cost > r.Cost)
+                cheapest = r;
         }
         if (t != null)
         {
-            if (first == null || first.Cost > t.Cost)
-                first = t;
+            if (cheapest == null || cheapest.Cost > t.Cost)
+                cheapest = t;
         }
         if (b != null)
         {
-            if (first == null || first.Cost > b.Cost)
-                first = b;
+            if (cheapest == null || cheapest.Cost > b.Cost)
+                cheapest = b;
         }
 
-        if (l != null && l.Cost == first.Cost)
+        if (l != null && l.Cost == cheapest.Cost)
         {
             boxes[number++] = l;
-            cost++;
+            candidateCount++;
         }
 
-        if (r != null && r.Cost == first.Cost)
+        if (r != null && r.Cost == cheapest.Cost)
         {
             boxes[number++] = r;
-            cost++;
+            candidateCount++;
         }
 
-        if (t != null && t.Cost == first.Cost)
+        if (t != null && t.Cost == cheapest.Cost)
         {
             boxes[number++] = t;
-            cost++;
+            candidateCount++;
         }
 
-        // The fourth slot needs no increment because it is the last one filled; cost counts the
-        // candidates. With no candidates, Random.Range(0, 0) returns 0 and boxes[0] is null, so
-        // nothing moves.
-        if (b != null && b.Cost == first.Cost)
+        // The fourth slot needs no increment because it is the last one filled; candidateCount
+        // counts the candidates. With no candidates, Random.Range(0, 0) returns 0 and boxes[0] is
+        // null, so nothing moves.
+        if (b != null && b.Cost == cheapest.Cost)
         {
             boxes[number] = b;
-            cost++;
+            candidateCount++;
         }
 
-        var res = boxes[UnityEngine.Random.Range(0, cost)];
+        var res = boxes[UnityEngine.Random.Range(0, candidateCount)];
         if (res != null && Player.GeneratorMove(res))
         {
             res.UpdateCost(Get(res.x + 1, res.y), Get(res.x - 1, res.y), Get(res.x, res.y + 1), Get(res.x, res.y - 1));

@@ -50,8 +50,8 @@ public class BlizEndScreen : BaseScreen
 		int rStep = Random.Range (0, 3) == 0 ? 
 			         Random.Range(Mathf.Min (Battle.Instance.Player.Step, Battle.Instance.TargetStep), Battle.Instance.TargetStep * 5 / 4) : 
 			         Battle.Instance.TargetStep;
-		int rRestart = Random.Range ((int)0, (int)(Battle.Instance.RestartCount * 1.25f)); 
-		int rBack = Random.Range ((int)0, (int)(Battle.Instance.BackwardCount * 1.25f)); 
+		int rRestart = Random.Range (0, (int)(Battle.Instance.RestartCount * 1.25f)); 
+		int rBack = Random.Range (0, (int)(Battle.Instance.BackwardCount * 1.25f)); 
 		int rScore = (Battle.Instance.TargetStep - rStep) * 300 + 1000; 
 		rScore += (3000 - rTime);
 		rScore += 3000 - rRestart * 100; 
@@ -114,14 +114,13 @@ public class BlizEndScreen : BaseScreen
 	private void UpdateTime(UILabel lbl, int time)
 	{
 		Debug.Log("Time: " + time); 
-		// Input is hundredths, e.g. 7534 shows as 1:15.34; the value labelled h holds minutes and
-		// m holds seconds.
-		int ms = time % 100; 
+		// Input is hundredths, e.g. 7534 shows as 1:15.34.
+		int hundredths = time % 100; 
 		
-		int m = time / 100; 
-		int h = m / 60;
-		m %= 60; 
+		int seconds = time / 100; 
+		int minutes = seconds / 60;
+		seconds %= 60; 
 
-		lbl.text = string.Format("{0}: {1}:{2:00}.{3:00}", Localization.Get("lng_bliz_time"), h, m, ms); 
+		lbl.text = string.Format("{0}: {1}:{2:00}.{3:00}", Localization.Get("lng_bliz_time"), minutes, seconds, hundredths); 
 	}
 }

@@ -24,15 +24,15 @@ public class BlizStartScreen : BaseScreen
         P1Achive.text = Localization.Get("lng_bliz_achive") + ": " + Engine.User.Achivements + "/" + GameData.Achievements.Items.Length;
 
         // The opponent's record is made up: win count is drawn between two random bounds, e.g.
-        // val1 = 100, val2 = 900 gives a count in 100..899.
-        int val1 = UnityEngine.Random.Range(10, 500);
-        int val2 = UnityEngine.Random.Range(500, 1500);
-        int res = UnityEngine.Random.Range(val1, val2);
+        // minWins = 100, maxWins = 900 gives a count in 100..899.
+        int minWins = UnityEngine.Random.Range(10, 500);
+        int maxWins = UnityEngine.Random.Range(500, 1500);
+        int rivalWins = UnityEngine.Random.Range(minWins, maxWins);
 
-        P2Victory.text = Localization.Get("lng_bliz_win") + ": " + res;
+        P2Victory.text = Localization.Get("lng_bliz_win") + ": " + rivalWins;
         // Losses fall within half to one and a half of the wins, e.g. 400 wins gives 200..599
         // losses.
-        P2Lose.text = Localization.Get("lng_bliz_lose") + ": " + UnityEngine.Random.Range(res/2, 3*res/2);
+        P2Lose.text = Localization.Get("lng_bliz_lose") + ": " + UnityEngine.Random.Range(rivalWins/2, 3*rivalWins/2);
         P2Achive.text = Localization.Get("lng_bliz_achive") + ": " + UnityEngine.Random.Range(0, GameData.Achievements.Items.Length) + "/" + GameData.Achievements.Items.Length;
 
         P1Name.text = Engine.User.Name;
@@ -68,19 +68,19 @@ public class BlizStartScreen : BaseScreen
         Battle.TargetWidth = Random.Range(3, 5);
         Battle.TargetHeight = Random.Range(3, 5);
         
-        int index = GameData.Blitz.LeagueId;
+        int leagueId = GameData.Blitz.LeagueId;
         float min = 1.5f;
         float max = 2f;
         
         // Higher league ids get lower complexity ranges; with min equal to max (ids 6..10)
         // complexity is always exactly 2.
-        if (index > 15) {
+        if (leagueId > 15) {
             min = 1f;
             max = 1.5f;
-        } else if (index <= 15 && index  > 10) {
+        } else if (leagueId <= 15 && leagueId  > 10) {
             min = 1.5f;
             max = 2f;
-        } else if (index <= 10 && index > 5) {
+        } else if (leagueId <= 10 && leagueId > 5) {
             min = 2f;
             max = 2f;
         } else {

@@ -180,10 +180,10 @@ public class LevelData
         hash.Add ("data", MiniJsonExtensions.toJson(GetLevel ()));
         // On success, takes the server's prefs (including a new id) and reopens the viewer on this
         // level.
-        HttpRequestMaster.Request (name, hash, delegate(Hashtable arg1) {
-            if (arg1 != null) {
+        HttpRequestMaster.Request (name, hash, delegate(Hashtable data) {
+            if (data != null) {
                 Notification.Show("Сохранено!");
-                ProcessLoadPrefs(arg1);
+                ProcessLoadPrefs(data);
                 Selected = this;
                 UI.ShowWindow ("EditorLevelViewer", false);
             }
@@ -201,15 +201,15 @@ public class LevelData
         const string name = "LoadLevelsPrefs";
         Dictionary<string, object> hash = new Dictionary<string, object>();
         hash.Add ("m", M_GET_LEVELS_PREFS);
-        HttpRequestMaster.Request (name, hash, delegate(Hashtable hash1) {
+        HttpRequestMaster.Request (name, hash, delegate(Hashtable data) {
             // Создаем уровни полученные с сервера
-            ArrayList levels = hash1["levels"] as ArrayList;
+            ArrayList levels = data["levels"] as ArrayList;
             for (int i = 0; i < levels.Count; i++) {
                 Levels.Add (new LevelData(levels[i] as Hashtable));
             }
 
             // Создаем папки полученные с сервера.
-            var folders = hash1["dirs"] as ArrayList;
+            var folders = data["dirs"] as ArrayList;
             for (int i = 0; i < folders.Count; i++) {
                 EditorScreen.Folders.Add (global::EditorFolder.Parse(folders[i] as Hashtable));
             }
@@ -244,9 +244,9 @@ public class LevelData
         // Sent as a bool, while the reply is read as an integer flag.
         hash.Add ("tobuild", ToBuild);
 
-        HttpRequestMaster.Request (name, hash, delegate(Hashtable arg1) {
+        HttpRequestMaster.Request (name, hash, delegate(Hashtable data) {
             Notification.Show("Сохранено!");
-            ProcessLoadPrefs(arg1);
+            ProcessLoadPrefs(data);
 
         });
     }
@@ -258,10 +258,10 @@ public class LevelData
         hash.Add ("m", M_CLONE);
         hash.Add ("id", Id);
         hash.Add ("device", SystemInfo.deviceUniqueIdentifier);
-        HttpRequestMaster.Request (name, hash, delegate(Hashtable obj) {
+        HttpRequestMaster.Request (name, hash, delegate(Hashtable data) {
             Notification.Show("Успех!");
             // The clone is added from the server reply and the open folder is redrawn.
-            Levels.Add (new LevelData(obj));
+            Levels.Add (new LevelData(data));
             EditorScreen.Instance.ShowFolder (EditorScreen.CurrentFolder);
         });
     }

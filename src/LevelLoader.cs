@@ -20,9 +20,9 @@ public class LevelLoader : MonoBehaviour {
 		Debug.Log("Start loading...");
 
 		string url = HttpRequestMaster.Url;
-		Dictionary<string, object> cbData = new Dictionary<string, object>();
-		cbData.Add("m", "GET_BUILD_LEVELS_DATA");
-		WWW www = new WWW(url, HttpRequestMaster.CreateWWWForm(cbData));
+		Dictionary<string, object> para = new Dictionary<string, object>();
+		para.Add("m", "GET_BUILD_LEVELS_DATA");
+		WWW www = new WWW(url, HttpRequestMaster.CreateWWWForm(para));
 		yield return www;
 		Hashtable json = null;
 		if(HttpRequestMaster.CheckErrorAndDecodeData(www, out json))
@@ -67,7 +67,7 @@ public class LevelLoader : MonoBehaviour {
 		}.ToArray();
 
 		UpdateStageInfo(GameData.Game.Stages);
-		// Prefs load after GlobalId is assigned, presumably because saved progress keys on it.
+		// Prefs load after GlobalId is assigned, because saved progress is keyed by it.
 		GameData.Game.LoadPrefs();
 	}
 

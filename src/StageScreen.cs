@@ -33,9 +33,9 @@ public class StageScreen : BaseScreen
 	public const int FullVersionLevel = 4;
 	public int Index;
 
-	Vector3 _pos1;
-	Vector3 _pos2 = new Vector3(0f, 0f, 0f);
-	Vector3 _pos3;
+	Vector3 _backgroundFrom;
+	Vector3 _center = new Vector3(0f, 0f, 0f);
+	Vector3 _objectsTo;
 
 	float _time;
 
@@ -69,13 +69,13 @@ public class StageScreen : BaseScreen
 
 		// The incoming background starts off-screen at 1640 units and slides in while the current
 		// content slides out.
-		_pos1 = new Vector3(1640f, 0f, 0f);
-		_pos3 = new Vector3(-1640f, 0f, 0f);
+		_backgroundFrom = new Vector3(1640f, 0f, 0f);
+		_objectsTo = new Vector3(-1640f, 0f, 0f);
 		_time = 0f;
 
 		SupportBack.mainTexture = ResolutionSwitchController.LoadTexture(Stages[Index]);
 
-		MovedBackground.localPosition = _pos1;
+		MovedBackground.localPosition = _backgroundFrom;
 		MovedBackground.SetActive(true);
 
 		Popup.SetActive(false);
@@ -88,13 +88,13 @@ public class StageScreen : BaseScreen
 
 		Index--;
 		
-		_pos1 = new Vector3(-1640f, 0f, 0f);
-		_pos3 = new Vector3(1640f, 0f, 0f);
+		_backgroundFrom = new Vector3(-1640f, 0f, 0f);
+		_objectsTo = new Vector3(1640f, 0f, 0f);
 		_time = 0f;
 		
 		SupportBack.mainTexture = ResolutionSwitchController.LoadTexture(Stages[Index]);
 		
-		MovedBackground.localPosition = _pos1;
+		MovedBackground.localPosition = _backgroundFrom;
 		MovedBackground.SetActive(true);
 		
 		Popup.SetActive(false);
@@ -118,15 +118,15 @@ public class StageScreen : BaseScreen
 			if(_time >= 1f)
 			{
 				// At the end the content snaps back to centre and is rebuilt for the new stage.
-				MovedObjects.localPosition = _pos2;
+				MovedObjects.localPosition = _center;
 				MovedBackground.SetActive(false);
 				MainBack.mainTexture = ResolutionSwitchController.LoadTexture(Stages[Index]);
 				SetStage();
 			}
 			else
 			{
-				MovedBackground.localPosition = Vector3.Lerp(_pos1, _pos2, _time);
-				MovedObjects.localPosition = Vector3.Lerp(_pos2, _pos3, _time);
+				MovedBackground.localPosition = Vector3.Lerp(_backgroundFrom, _center, _time);
+				MovedObjects.localPosition = Vector3.Lerp(_center, _objectsTo, _time);
 			}
 		}
 	}
@@ -160,7 +160,7 @@ public class StageScreen : BaseScreen
 				PopupStars.text = currentStars.ToString();
 				PopupMaxStars.text = (Index * 25).ToString();
 				Popup.SetActive(true);
-				StarFill.fillAmount = (float)currentStars / (float)(Index * 25);
+				StarFill.fillAmount = (float)currentStars / (Index * 25);
 				return;
 			}
 		}

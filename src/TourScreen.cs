@@ -23,8 +23,7 @@ public class TourScreen : BaseScreen {
 		_lastFish = -1;
 		_lastTime = 1f;
 		_lastTour = -1;
-		bool access = GameData.Tournament.Access;
-		NotEnoughFish.SetActive(!access);
+		NotEnoughFish.SetActive(!GameData.Tournament.Access);
 
 		GoogleAnalyticsV4.instance.LogScreen("Online");
 	}
@@ -59,12 +58,12 @@ public class TourScreen : BaseScreen {
 		if(_lastTime >= 1f)
 		{
 			_lastTime -= 1f;
-			int time = (int)(Engine.TournamentTimeLeft - Time.time);
-			int secs = time / 60;
-			int mins = secs / 60;
-			secs = secs % 60;
-			time = time % 60;
-			TourTime.text = string.Format("{0}:{1:00}:{2:00}", mins, secs, time);
+			int seconds = (int)(Engine.TournamentTimeLeft - Time.time);
+			int minutes = seconds / 60;
+			int hours = minutes / 60;
+			minutes = minutes % 60;
+			seconds = seconds % 60;
+			TourTime.text = string.Format("{0}:{1:00}:{2:00}", hours, minutes, seconds);
 		}
 	}
 
