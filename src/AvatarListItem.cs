@@ -19,7 +19,7 @@ public class AvatarListItem : MonoBehaviour
 		Avatar = avatar;
 		Selected.SetActive(isSelected); 
 
-		Ico.mainTexture = avatar.Texture as Texture; 
+		Ico.mainTexture = avatar.Texture; 
 
 		if(isSelected)
 		{
@@ -28,19 +28,17 @@ public class AvatarListItem : MonoBehaviour
 
 		string desc = avatar.Name.ToUpper() + "\n"; 
 		Locked.SetActive(false); 
+		if(isSelected)
+			desc += Localization.Get("lng_user_selected"); 
+		else
+		if(avatar.Access)
 		{
-			if(isSelected)
-				desc += Localization.Get("lng_user_selected"); 
-			else
-			if(avatar.Access)
-			{
-				desc += Localization.Get("lng_user_access");
-			}
-			else
-			{
-				desc += avatar.Conditions; 
-				Locked.SetActive(true); 
-			}
+			desc += Localization.Get("lng_user_access");
+		}
+		else
+		{
+			desc += avatar.Conditions; 
+			Locked.SetActive(true); 
 		}
 		
 		Desc.text = desc; 

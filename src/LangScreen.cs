@@ -16,7 +16,7 @@ public class LangScreen : BaseScreen {
 		base.Init ();
 
 		// Enum.Parse throws if the saved string is not a SystemLanguage name.
-		SystemLanguage currentLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), (PlayerPrefs.GetString("Language", Application.systemLanguage.ToString())));
+		SystemLanguage currentLanguage = (SystemLanguage)Enum.Parse(typeof(SystemLanguage), PlayerPrefs.GetString("Language", Application.systemLanguage.ToString()));
 
 		for (int i = 0; i < Langs.Length; i++)
 		{
@@ -50,7 +50,7 @@ public class LangScreen : BaseScreen {
 		Debug.Log("Save lang: " + lng.name);
 		// The toggle object's name is stored as the language, so it must match a SystemLanguage
 		// name.
-		PlayerPrefs.SetString("Language", lng.name.ToString());
+		PlayerPrefs.SetString("Language", lng.name);
 		PlayerPrefs.Save();
 		Localization.language = lng.name;
 	}

@@ -43,10 +43,7 @@ public class LevelBox : MonoBehaviour {
 			Battle.Level = Level;
 			Battle.LoadMode = true;
 
-			if (LevelData.Selected == null)
-			{
-				GoogleAnalyticsV4.instance.LogEvent("Level", "Start", "Level " + Level.GlobalId, 1);
-			}
+			GoogleAnalyticsV4.instance.LogEvent("Level", "Start", "Level " + Level.GlobalId, 1);
 
 			UI.ShowScreen("GameScreen");
 		}

@@ -20,8 +20,7 @@ public class ProfileAvatarsScreen : BaseScreen {
 		{
 			var item = Pull.Get();
 			item.SetActive(true);
-			AvatarListItem list = item.GetComponent<AvatarListItem>();
-			list.SetAvatar(GameData.Avatars.items[i]);
+			item.GetComponent<AvatarListItem>().SetAvatar(GameData.Avatars.items[i]);
 		}
 
 		// Items are positioned only after all are active.
